@@ -1,0 +1,297 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CommLayerInterface;
+using FeatureControlsInterfaceSelection;
+using NetworkLayout;
+using static Utility.FeatureSet;
+using static Utility.FeatureSet.ControlsInterfaceSelection;
+
+// suppress csstan warnings
+#pragma warning disable 1718
+internal class FeatureInterfaceController : InterfaceSelectionFeature
+{
+
+    private const UInt16 ZTV_MB = 0x6409;
+    private const byte ZTV_ENABLED_ADDR = 0x06;
+
+
+    private const UInt16 LINESWITCH_MB = 0x6405;
+    private const byte LINESWITCH_ENABLED_ADDR = 13;
+
+
+    private const UInt16 AMPDIM_MB = 0x6408;
+    private const byte AMPDIM_ENABLED_ADDR = 12;
+
+    private const UInt16 LUMISTEP_MB = 0x2200;
+    private const byte LUMISTEP_ENABLED_ADDR = 0x4;
+
+    private const UInt16 DYNADIM_MB = 0x6403;
+    private const byte DYNADIM_ENABLED_ADDR = 0x4;
+
+    private const UInt16 CODEDMAINS_MB = 0x2400;
+    private const byte CODEDMAINS_ENABLED_ADDR = 0x4;
+
+    private List<FeatureControlsInterfaceSelection.Interfaces> _enabledInterfaces;
+
+    internal List<ushort> GetInterfaceAddresses(ICollection<FeatureControlsInterfaceSelection.Interfaces> availableInterfaces)
+    {
+        var banks = new List<ushort>();
+        if (availableInterfaces.Contains(Interfaces.ZeroTV))
+        {
+            banks.Add(ZTV_MB);
+        }
+
+        if (availableInterfaces.Contains(Interfaces.LineSwitch))
+        {
+            banks.Add(LINESWITCH_MB);
+        }
+
+        if (availableInterfaces.Contains(Interfaces.AmpDim))
+        {
+            banks.Add(AMPDIM_MB);
+        }
+
+        if (availableInterfaces.Contains(Interfaces.LumiStep))
+        {
+            banks.Add(LUMISTEP_MB);
+        }
+
+        if (availableInterfaces.Contains(Interfaces.DynaDim))
+        {
+            banks.Add(DYNADIM_MB);
+        }
+
+        if (availableInterfaces.Contains(Interfaces.CodedMains))
+        {
+            banks.Add(CODEDMAINS_MB);
+        }
+
+        return banks;
+    }
+
+
+    internal void QueueInterfaceRead(List<FeatureControlsInterfaceSelection.Interfaces> availableInterfaces, NetworkNode node)
+    {
+        this._enabledInterfaces = new List<FeatureControlsInterfaceSelection.Interfaces>();
+        FeatureData[SelectedInterface].Clear();
+        QueueAction(() => ReadInterfaceSettings(availableInterfaces, node), SelectedInterface, ReadWriteStatus.Reading, node);
+    }
+    
+    internal void QueueInterfaceWrite(FeatureControlsInterfaceSelection.Interfaces selectedInterface, List<FeatureControlsInterfaceSelection.Interfaces> availableInterfaces, List<FeatureControlsInterfaceSelection.Interfaces> overrideInterfaces, NetworkNode node)
+    {
+        if (availableInterfaces.Count == 0)
+        {
+            throw new ArgumentException(Strings.LocalizedTextSix);
+        }
+
+        if (!availableInterfaces.Contains(selectedInterface))
+        {
+            throw new ArgumentException(Strings.LocalizedTextFive);
+        }
+
+        FeatureData[SelectedInterface].Clear();
+        QueueAction(() => WriteInterfaceSettings(selectedInterface, availableInterfaces, overrideInterfaces, node), SelectedInterface, ReadWriteStatus.Writing, node);
+    }
+
+    protected virtual void ReadInterfaceSettings(List<FeatureControlsInterfaceSelection.Interfaces> availableInterfaces, NetworkNode node)
+    {
+        var dt = FeatureData[SelectedInterface];
+        dt.Clear();
+
+        if (availableInterfaces.Contains(Interfaces.ZeroTV))
+        {
+            ReadMemoryBank(ZTV_MB, ZTV_ENABLED_ADDR, 1, OnInterfaceMessageReceived, node);
+        }
+
+        if (availableInterfaces.Contains(Interfaces.LineSwitch))
+        {
+            ReadMemoryBank(LINESWITCH_MB, LINESWITCH_ENABLED_ADDR, 1, OnInterfaceMessageReceived, node);
+        }
+
+        if (availableInterfaces.Contains(Interfaces.AmpDim))
+        {
+            ReadMemoryBank(AMPDIM_MB, AMPDIM_ENABLED_ADDR, 1, OnInterfaceMessageReceived, node);
+        }
+        
+        if (availableInterfaces.Contains(Interfaces.LumiStep))
+        {
+            ReadMemoryBank(LUMISTEP_MB, LUMISTEP_ENABLED_ADDR, 1, OnInterfaceMessageReceived, node);
+        }
+
+        if (availableInterfaces.Contains(Interfaces.DynaDim))
+        {
+            ReadMemoryBank(DYNADIM_MB, DYNADIM_ENABLED_ADDR, 1, OnInterfaceMessageReceived, node);
+        }
+
+        if (availableInterfaces.Contains(Interfaces.CodedMains))
+        {
+            ReadMemoryBank(CODEDMAINS_MB, CODEDMAINS_ENABLED_ADDR, 1, OnInterfaceMessageReceived, node);
+        }
+
+        if (!availableInterfaces.Any())
+        {
+            AddSelectedInterfaceRow(Interfaces.Undefined);
+        }
+
+    }
+
+    protected virtual void WriteInterfaceSettings(FeatureControlsInterfaceSelection.Interfaces selectedInterface, ICollection<FeatureControlsInterfaceSelection.Interfaces> availableInterfaces, ICollection<FeatureControlsInterfaceSelection.Interfaces> overrideInterfaces, NetworkNode node)
+    {
+        FeatureData[Values].Clear();
+
+        foreach (var iface in availableInterfaces)
+        {
+            byte enabled;
+            enabled = (byte)(selectedInterface == iface || overrideInterfaces.Contains(iface) ? 0x1 : 0x0);
+
+            WriteInterfaceEnabled(iface, enabled, node);
+        }
+    }
+
+    protected override void OnInterfaceMessageReceived(CommunicationMessage message)
+    {
+        if (message.DC == (UInt16)(ZTV_MB) &&
+            message.Addr == ZTV_ENABLED_ADDR)
+        {
+            if (message.Data[0] == 0x01)
+            {
+                _enabledInterfaces.Add(Interfaces.ZeroTV);
+            }
+        }
+        else if (message.DC == (UInt16)(LINESWITCH_MB) &&
+                 message.Addr == LINESWITCH_ENABLED_ADDR)
+        {
+            if (message.Data[0] == 0x01)
+            {
+                _enabledInterfaces.Add(Interfaces.LineSwitch);
+            }
+        }
+        else if (message.DC == (UInt16)(AMPDIM_MB) &&
+                 message.Addr == AMPDIM_ENABLED_ADDR)
+        {
+            if (message.Data[0] == 0x01)
+            {
+                _enabledInterfaces.Add(Interfaces.AmpDim);
+            }
+        }
+        else if (message.DC == (UInt16)(LUMISTEP_MB) &&
+                 message.Addr == LUMISTEP_ENABLED_ADDR)
+        {
+            if (message.Data[0] == 0x01)
+            {
+                _enabledInterfaces.Add(Interfaces.LumiStep);
+            }
+        }
+        else if (message.DC == (UInt16)(DYNADIM_MB) &&
+                 message.Addr == DYNADIM_ENABLED_ADDR)
+        {
+            if (message.Data[0] == 0x01)
+            {
+                _enabledInterfaces.Add(Interfaces.DynaDim);
+            }
+        }
+        else if (message.DC == (UInt16)(CODEDMAINS_MB) &&
+                 message.Addr == CODEDMAINS_ENABLED_ADDR)
+        {
+            if (message.Data[0] == 0x01)
+            {
+                _enabledInterfaces.Add(Interfaces.CodedMains);
+            }
+
+            // process enabled interfaces if we have all
+            NotifyEnabledInterfaces();
+        }
+    }
+
+    protected void NotifyEnabledInterfaces()
+    {
+        foreach (var iface in _enabledInterfaces)
+        {
+            AddSelectedInterfaceRow(iface);
+        }
+
+        if (_enabledInterfaces.Count == 0)
+        {
+            // add undefined marker
+            AddSelectedInterfaceRow(Interfaces.Undefined);
+        }
+    }
+
+
+
+    #region private helpers
+
+    private void WriteProtectedMemoryBank(UInt16 memorybank, byte addr, byte[] data, NetworkNode node)
+    {
+        UnlockMemoryBank(memorybank, node);
+        WriteMemoryBank(memorybank, addr, data, node);
+        LockMemoryBank(memorybank, node);
+    }
+
+    private void WriteInterfaceEnabled( FeatureControlsInterfaceSelection.Interfaces iface, byte enabled, NetworkNode node)
+    {
+        switch (iface)
+        {
+            case Interfaces.ZeroTV:
+                {
+                    UInt16 memoryBank = ZTV_MB;
+                    byte addr = ZTV_ENABLED_ADDR;
+                    var data = new byte[1];
+                    data[0] = enabled;
+                    WriteProtectedMemoryBank(memoryBank, addr, data, node);
+                }
+                break;
+            case Interfaces.LineSwitch:
+                {
+                    // LineSwitch
+                    UInt16 memoryBank = LINESWITCH_MB;
+                    byte addr = LINESWITCH_ENABLED_ADDR;
+                    var data = new byte[1];
+                    data[0] = enabled;
+                    WriteProtectedMemoryBank(memoryBank, addr, data, node);
+                }
+                break;
+            case Interfaces.AmpDim:
+                {
+                    UInt16 memoryBank = AMPDIM_MB;
+                    byte addr = AMPDIM_ENABLED_ADDR;
+                    var data = new byte[1];
+                    data[0] = enabled;
+                    WriteProtectedMemoryBank(memoryBank, addr, data, node);
+                }
+                break;
+            case Interfaces.LumiStep:
+                {
+                    // LumiStep
+                    UInt16 memoryBank = LUMISTEP_MB;
+                    byte addr = LUMISTEP_ENABLED_ADDR;
+                    var data = new byte[1];
+                    data[0] = enabled;
+                    WriteProtectedMemoryBank(memoryBank, addr, data, node);
+                }
+                break;
+            case Interfaces.DynaDim:
+                {
+                    UInt16 memoryBank = DYNADIM_MB;
+                    byte addr = DYNADIM_ENABLED_ADDR;
+                    var data = new byte[1];
+                    data[0] = enabled;
+                    WriteProtectedMemoryBank(memoryBank, addr, data, node);
+                }
+                break;
+            case Interfaces.CodedMains:
+                {
+                    UInt16 memoryBank = CODEDMAINS_MB;
+                    byte addr = CODEDMAINS_ENABLED_ADDR;
+                    var data = new byte[1];
+                    data[0] = enabled;
+                    WriteProtectedMemoryBank(memoryBank, addr, data, node);
+                }
+                break;
+            default:
+                return;
+        }
+    }
+    #endregion
+}
