@@ -21,6 +21,8 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 	private const byte DYNADIMMER_FEATURE_ID = 0x03;
 	#endregion
 
+	internal const string ScriptId = nameof(InterfaceSelectionFeature);
+
 	private byte _firstInterfacesSetData = 0;															// stores the 1st part of the interface set data
 	private List<Interfaces> _selectedInterfaces;														// stores the selected interface (parsed)
 
@@ -29,6 +31,12 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 		get;
 		set;
 	}	// order of interfaces defines bit location in memory bank
+
+	internal InterfaceSelectionFeature(CommLayer.ICommunicationManager commManager) : base(commManager)
+	{
+		InterfaceTable = new[] { Interfaces.OneToTenVolt, Interfaces.Dali, Interfaces.Touch, Interfaces.AnalogRotary, Interfaces.OnePushButton,
+			Interfaces.TouchAndDim, Interfaces.LineSwitch, Interfaces.AmpDim, Interfaces.CodedMains, Interfaces.TriaxBallast, Interfaces.MinDimLevelOneToTenVolt };
+	}
 
 	public override List<ushort> UsedMemoryBanks()
 	{
@@ -41,7 +49,7 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 	/// </summary>
 	/// <param name="node"></param>
 	#region Read/Write Methods
-	internal void SelectedInterface(NetworkNode node)
+	internal void ReadInterfaceState(NetworkNode node)
 	{
 		FeatureData[FeatureSet.ControlsInterfaceSelection.SelectedInterface].Clear();
 		QueueAction((Action)delegate 
@@ -59,7 +67,7 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 	/// <param name="selectedInterface"></param>
 	/// <param name="availableInterfaces"></param>
 	/// <param name="node"></param>
-	internal void SelectedInterface(Interfaces selectedInterface, List<Interfaces> availableInterfaces, NetworkNode node)
+	internal void QueueInterfaceSelection(Interfaces selectedInterface, List<Interfaces> availableInterfaces, NetworkNode node)
 	{
 		if (availableInterfaces.Count == 0)
 			throw new ArgumentException(LocalizedTextSix);

@@ -17,7 +17,7 @@ namespace FeatureControlsInterfaceSelection
         private readonly Dictionary<Interfaces, string> _interfacesLookup =
             new Dictionary<Interfaces, string>();
         
-        public ControlsInterfaceSelectionHandler(ControlsInterfaceSelectionViewModel model) : base(model, FeatureSet.ControlsInterfaceSelection)
+        public ControlsInterfaceSelectionHandler(ControlsInterfaceSelectionViewModel model) : base(model, FeatureSet.ControlsInterfaceSelection.FeatureId)
         {
             _interfacesLookup.Add(Interfaces.None, StringLookup.fh(29246));
             _interfacesLookup.Add(Interfaces.Touch, StringLookup.fh(29216));

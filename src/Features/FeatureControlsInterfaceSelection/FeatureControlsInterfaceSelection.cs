@@ -9,7 +9,6 @@ using FeatureControlsInterfaceSelection;
 using FeatureGenerics.Scripts;
 using NetworkLayout;
 using Utility;
-using Utility.Types;
 using static FeatureControlsInterfaceSelection.Strings;
 using static Utility.FeatureSet.ControlsInterfaceSelection;
 
@@ -54,8 +53,16 @@ internal class InterfaceSelectionFeature2 : InterfaceSelectionFeatureBase
 
 	private const byte DYNADIMMER_FEATURE_ID = 0x03;
 
+	internal const string ScriptId = nameof(InterfaceSelectionFeature2);
+
 	private readonly Interfaces[] _interfaces;
 	private List<Interfaces> _selectedInterfaces;
+
+	internal InterfaceSelectionFeature2(ICommunicationManager commManager) : base(commManager)
+	{
+		// order of interfaces defines bit location in ENABLED_INTERFACES_1
+		_interfaces = new[] { Interfaces.OneToTenVolt, Interfaces.Dali, Interfaces.Touch, Interfaces.AnalogRotary, Interfaces.OnePushButton };
+	}
 
 	public override List<ushort> UsedMemoryBanks()
 	{

@@ -135,6 +135,19 @@ namespace FeatureControlsInterfaceSelection
 
             return true;
         }
+
+        /// <summary>
+        /// Selects the available interface at the index and, with a list, enables exactly the override interfaces in it;
+        /// null leaves the overrides as they are.
+        /// </summary>
+        public void SetSelectedInterface(int index, List<string> overrideInterfaces)
+        {
+            SelectedInterface.Value = index;
+            if (overrideInterfaces is null)
+                return;
+            for (int i = 0; i < OverrideInterfacesEnabled.Parameters.Count; i++)
+                OverrideInterfacesEnabled.Parameters[i].Value = overrideInterfaces.Contains(OverrideInterfaces.Parameters[i].Name);
+        }
         public override object Clone() { return new ControlsInterfaceSelectionViewModelData(this); }
         public override bool EqualsViewModelFromDevice(FeatureViewModel other, bool compareEnable, bool compareConfiguration)
         {

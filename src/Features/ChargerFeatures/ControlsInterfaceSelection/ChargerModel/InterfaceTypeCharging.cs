@@ -34,6 +34,12 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
 
     private List<FeatureControlsInterfaceSelection.Interfaces> _enabledInterfaces;
 
+    internal new const string ScriptId = nameof(FeatureInterfaceController);
+
+    internal FeatureInterfaceController(CommLayer.ICommunicationManager commManager) : base(commManager)
+    {
+    }
+
     internal List<ushort> GetInterfaceAddresses(ICollection<FeatureControlsInterfaceSelection.Interfaces> availableInterfaces)
     {
         var banks = new List<ushort>();
