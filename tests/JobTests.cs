@@ -84,6 +84,10 @@ namespace FeatureControlsInterfaceSelection.Tests
             Assert.True(loaded.OverrideInterfacesWithValues[LineSwitch]);
             Assert.True(loaded.IsValid);
 
+            var otherOverride = new Setup(new[] { Dali, Dynadim, LineSwitch, AmpDim }, LineSwitch, AmpDim).Select(Dynadim, LineSwitch);
+            var reloaded = (ControlsInterfaceSelectionViewModelData)otherOverride.File.SetFeatureData(Saved("Dynadimmer", AmpDim), true, true);
+            Assert.Equal(new Dictionary<string, bool> { { LineSwitch, false }, { AmpDim, true } }, reloaded.OverrideInterfacesWithValues);
+
             Assert.Null(setup.File.SetFeatureData(new FeatureData(FeatureId, null, 1), true, true));
             Assert.Equal(string.Format(FeatureGenericStrings.DataHandler_Error_LoadedDataIsNotValid, FeatureId), setup.Errors.Single());
         }
@@ -109,6 +113,12 @@ namespace FeatureControlsInterfaceSelection.Tests
 
             Assert.Equal(Dali, setup.Read(V2).SelectedInterfaceText);
             Assert.True(setup.Handler.ActionSucceeded);
+
+            var withoutCodedMains = new Setup(new[] { OneToTen, LineSwitch });
+            withoutCodedMains.Device.Bytes[(withoutCodedMains.Node, 0x6405, 0x0D)] = 0x01;
+            Assert.Equal("Line switch", withoutCodedMains.Read(V3).SelectedInterfaceText);
+            withoutCodedMains.Device.Bytes[(withoutCodedMains.Node, 0x6405, 0x0D)] = 0x00;
+            Assert.Equal(-1, withoutCodedMains.Read(V3).SelectedInterface.Value);
         }
 
         [Fact]

@@ -99,8 +99,9 @@ namespace FeatureControlsInterfaceSelection.Tests
 
             Assert.Null(setup.File.SetFeatureData(Saved("Dynadimmer", AmpDim), true, true));
             Assert.Null(setup.File.SetFeatureData(Saved("Dynadimmer", null), true, true));
+            Assert.Null(setup.File.SetFeatureData(Saved("Dynadimmer", Dali), true, true));
             var message = string.Format(FeatureGenericStrings.DataHandler_Error_LoadedDataIsNotValid, FeatureSet.ControlsInterfaceSelection.FeatureId);
-            Assert.Equal(new[] { message, message }, setup.Errors);
+            Assert.Equal(new[] { message, message, message }, setup.Errors);
         }
 
         [Theory]

@@ -214,7 +214,7 @@ namespace FeatureControlsInterfaceSelection
                 {
                     var value = dataRow.Field<string>(FeatureSet.ControlsInterfaceSelection.OverrideInterfaces);
 
-                    if (model.AvailableInterfaces.Parameters.All(p => p.Value != value))
+                    if (model.OverrideInterfaces.Parameters.All(p => p.Value != value))
                     {
                         var message =
                         string.Format(FeatureGenericStrings.DataHandler_Error_LoadedDataIsNotValid,
@@ -238,6 +238,7 @@ namespace FeatureControlsInterfaceSelection
                 }
                 else
                 {
+                    model.OverrideInterfacesEnabled.Parameters.ForEach(parameter => parameter.Value = false);
                     foreach (var overrideInterface in overrideInterfaceStrings)
                     {
                         model.OverrideInterfacesEnabled.Parameters[

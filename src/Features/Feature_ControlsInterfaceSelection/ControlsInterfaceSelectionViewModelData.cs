@@ -102,7 +102,7 @@ namespace FeatureControlsInterfaceSelection
                     if (interfaces.First() == Utility.FeatureSet.Cli.FeatureId && cliInterface is null)
                         newValue = AvailableInterfaces.Parameters.IndexOf(AvailableInterfaces.Parameters.First(s => s.Name == Utility.FeatureSet.ControlsInterfaceSelection.ShortName));
                     else
-                        newValue = AvailableInterfaces.Parameters.IndexOf(AvailableInterfaces.Parameters.First(s => s.Name == interfaces.First()));
+                        newValue = AvailableInterfaces.Parameters.FindIndex(s => s.Name == interfaces.First());
 
                     SetSelectedInterface(newValue, null);
                 }

@@ -33,6 +33,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
     private const byte CODEDMAINS_ENABLED_ADDR = 0x4;
 
     private List<FeatureControlsInterfaceSelection.Interfaces> _enabledInterfaces;
+    private int _pendingReads;
 
     internal new const string ScriptId = nameof(FeatureInterfaceController);
 
@@ -104,6 +105,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
     {
         var dt = FeatureData[SelectedInterface];
         dt.Clear();
+        _pendingReads = GetInterfaceAddresses(availableInterfaces).Count;
 
         if (availableInterfaces.Contains(Interfaces.ZeroTV))
         {
@@ -204,8 +206,11 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
             {
                 _enabledInterfaces.Add(Interfaces.CodedMains);
             }
+        }
 
-            // process enabled interfaces if we have all
+        // process enabled interfaces if we have all
+        if (--_pendingReads == 0)
+        {
             NotifyEnabledInterfaces();
         }
     }
