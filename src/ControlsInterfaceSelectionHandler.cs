@@ -30,7 +30,7 @@ namespace FeatureControlsInterfaceSelection
             _interfacesLookup.Add(Interfaces.CodedMains, FeatureSet.CodedMains.FeatureId);
             _interfacesLookup.Add(Interfaces.AmpDim, FeatureSet.AmpDim.FeatureId);
             _interfacesLookup.Add(Interfaces.Dali, StringLookup.fh(29424));
-            _interfacesLookup.Add(Interfaces.TriaxBallast, FeatureSet.LumiStep.FeatureId);
+            _interfacesLookup.Add(Interfaces.LumiStep, FeatureSet.LumiStep.FeatureId);
             _interfacesLookup.Add(Interfaces.Dynadim, FeatureSet.Dynadim.FeatureId);
             _interfacesLookup.Add(Interfaces.AutoDetect, StringLookup.fh(29403));
             _interfacesLookup.Add(Interfaces.Undefined, StringLookup.fh(29389));

@@ -44,7 +44,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
     internal List<ushort> GetInterfaceAddresses(ICollection<FeatureControlsInterfaceSelection.Interfaces> availableInterfaces)
     {
         var banks = new List<ushort>();
-        if (availableInterfaces.Contains(Interfaces.ZeroTV))
+        if (availableInterfaces.Contains(Interfaces.OneToTenVolt))
         {
             banks.Add(ZTV_MB);
         }
@@ -64,7 +64,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
             banks.Add(LUMISTEP_MB);
         }
 
-        if (availableInterfaces.Contains(Interfaces.DynaDim))
+        if (availableInterfaces.Contains(Interfaces.Dynadim))
         {
             banks.Add(DYNADIM_MB);
         }
@@ -107,7 +107,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
         dt.Clear();
         _pendingReads = GetInterfaceAddresses(availableInterfaces).Count;
 
-        if (availableInterfaces.Contains(Interfaces.ZeroTV))
+        if (availableInterfaces.Contains(Interfaces.OneToTenVolt))
         {
             ReadMemoryBank(ZTV_MB, ZTV_ENABLED_ADDR, 1, OnInterfaceMessageReceived, node);
         }
@@ -127,7 +127,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
             ReadMemoryBank(LUMISTEP_MB, LUMISTEP_ENABLED_ADDR, 1, OnInterfaceMessageReceived, node);
         }
 
-        if (availableInterfaces.Contains(Interfaces.DynaDim))
+        if (availableInterfaces.Contains(Interfaces.Dynadim))
         {
             ReadMemoryBank(DYNADIM_MB, DYNADIM_ENABLED_ADDR, 1, OnInterfaceMessageReceived, node);
         }
@@ -164,7 +164,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
         {
             if (message.Data[0] == 0x01)
             {
-                _enabledInterfaces.Add(Interfaces.ZeroTV);
+                _enabledInterfaces.Add(Interfaces.OneToTenVolt);
             }
         }
         else if (message.DC == (UInt16)(LINESWITCH_MB) &&
@@ -196,7 +196,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
         {
             if (message.Data[0] == 0x01)
             {
-                _enabledInterfaces.Add(Interfaces.DynaDim);
+                _enabledInterfaces.Add(Interfaces.Dynadim);
             }
         }
         else if (message.DC == (UInt16)(CODEDMAINS_MB) &&
@@ -244,7 +244,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
     {
         switch (iface)
         {
-            case Interfaces.ZeroTV:
+            case Interfaces.OneToTenVolt:
                 {
                     UInt16 memoryBank = ZTV_MB;
                     byte addr = ZTV_ENABLED_ADDR;
@@ -282,7 +282,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
                     WriteProtectedMemoryBank(memoryBank, addr, data, node);
                 }
                 break;
-            case Interfaces.DynaDim:
+            case Interfaces.Dynadim:
                 {
                     UInt16 memoryBank = DYNADIM_MB;
                     byte addr = DYNADIM_ENABLED_ADDR;

@@ -35,7 +35,7 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 	internal InterfaceSelectionFeature(CommLayer.ICommunicationManager commManager) : base(commManager)
 	{
 		InterfaceTable = new[] { Interfaces.OneToTenVolt, Interfaces.Dali, Interfaces.Touch, Interfaces.AnalogRotary, Interfaces.OnePushButton,
-			Interfaces.TouchAndDim, Interfaces.LineSwitch, Interfaces.AmpDim, Interfaces.CodedMains, Interfaces.TriaxBallast, Interfaces.MinDimLevelOneToTenVolt };
+			Interfaces.TouchAndDim, Interfaces.LineSwitch, Interfaces.AmpDim, Interfaces.CodedMains, Interfaces.LumiStep, Interfaces.MinDimLevelOneToTenVolt };
 	}
 
 	public override List<ushort> UsedMemoryBanks()
@@ -106,7 +106,7 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 			// the dynadimmer feature bit marks the dynadimmer interface as enabled
 			BitArray featureBits = new BitArray(message.Data);
 			if (featureBits[DYNADIMMER_FEATURE_ID])
-				_selectedInterfaces.Add(Interfaces.Dynadimmer);
+				_selectedInterfaces.Add(Interfaces.Dynadim);
 			return;
 		}
 		if (message.Addr == ENABLED_INTERFACES_1)
@@ -138,10 +138,10 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 		}
 		else if(enabledInterfaces.Count == 0)
 		{
-			return Interfaces.PMBus;
+			return Interfaces.None;
 		}
 
-		return Interfaces.SDINT;
+		return Interfaces.AutoDetect;
 	}
 
 	/// <summary>
@@ -197,9 +197,9 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 	{
 		List<Action> actions = new List<Action>();
 
-		if (availableInterfaces.Contains(Interfaces.Dynadimmer))
+		if (availableInterfaces.Contains(Interfaces.Dynadim))
 		{
-			bool dynadimmerEnabled = (selectedInterface == Interfaces.Dynadimmer) || (selectedInterface == Interfaces.SDINT);
+			bool dynadimmerEnabled = (selectedInterface == Interfaces.Dynadim) || (selectedInterface == Interfaces.AutoDetect);
 			actions.Add(() => { WriteFeatureCommandEntry(DYNADIMMER_FEATURE_ID, dynadimmerEnabled, node); });
 		}
 		
@@ -211,7 +211,7 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 
 			// store the interface ID in a local variable so that the lambda closure stores the correct interface id
 			byte interfaceId = intfcs;
-			bool enabled = (selectedInterface == InterfaceTable[interfaceId]) || (selectedInterface == Interfaces.SDINT);
+			bool enabled = (selectedInterface == InterfaceTable[interfaceId]) || (selectedInterface == Interfaces.AutoDetect);
 			actions.Add(() => { WriteInterfaceCommandEntry(interfaceId, enabled, node); });
 		}
 		return actions;

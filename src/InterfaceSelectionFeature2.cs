@@ -117,7 +117,7 @@ internal class InterfaceSelectionFeature2 : InterfaceSelectionFeatureBase
 
 			if (hasDynadimmer)
 			{
-				_selectedInterfaces.Add(Interfaces.Dynadimmer);
+				_selectedInterfaces.Add(Interfaces.Dynadim);
 			}
 		}
 		else if (message.Addr == ENABLED_INTERFACES_1)
@@ -144,13 +144,13 @@ internal class InterfaceSelectionFeature2 : InterfaceSelectionFeatureBase
 
 	private IEnumerable<Action> EnableInterface(Interfaces selectedInterface, List<Interfaces> availableInterfaces, NetworkNode node)
 	{
-		bool containsDynadimmerInterface = availableInterfaces.Contains(Interfaces.Dynadimmer);
+		bool containsDynadimmerInterface = availableInterfaces.Contains(Interfaces.Dynadim);
 
 		List<Action> actions = new List<Action>();
 
 		if (containsDynadimmerInterface)
 		{
-			bool dynadimmerEnabled = selectedInterface == Interfaces.Dynadimmer || selectedInterface == Interfaces.None;
+			bool dynadimmerEnabled = selectedInterface == Interfaces.Dynadim || selectedInterface == Interfaces.None;
 
 			actions.Add(() => WriteControlsInterfaceFeature(DYNADIMMER_FEATURE_ID, dynadimmerEnabled, node));
 		}
@@ -193,6 +193,6 @@ internal class InterfaceSelectionFeature2 : InterfaceSelectionFeatureBase
 			return Interfaces.None;
 		}
 
-		return enabledInterfaces.Count == 0 ? Interfaces.Pot : enabledInterfaces[0];
+		return enabledInterfaces.Count == 0 ? Interfaces.AnalogRotary : enabledInterfaces[0];
 	}
 }

@@ -16,18 +16,9 @@ namespace FeatureControlsInterfaceSelection
         CodedMains,
         AmpDim,
         Dali,
-        TriaxBallast,
+        LumiStep,
         Dynadim,
         AutoDetect,
         Undefined,
-
-        // the names the scripts give the same interfaces
-        Dynadimmer = Dynadim,
-        DynaDim = Dynadim,
-        LumiStep = TriaxBallast,
-        ZeroTV = OneToTenVolt,
-        Pot = AnalogRotary,
-        SDINT = AutoDetect,
-        PMBus = None,
     }
 }
