@@ -344,7 +344,7 @@ namespace FeatureControlsInterfaceSelection
                 var resultStatus = TempModelData.SetSelectedInterfaces(selectedInterfaceStrings);
                 if (!resultStatus)
                 {
-                    SetActionResultStatus(false, Strings.LocalizedTextSeven);
+                    SetActionResultStatus(false, Strings.ReadInterfacesDoNotFit);
                 }
             }
         }

@@ -24,7 +24,7 @@ internal static partial class FeatureViewModelValidator
     /// </summary>
     internal static void Validate(IPropertiesInterfaceSelection properties, ControlsInterfaceSelectionViewModelData model)
     {
-        var availableInterfaces = new ContainerParameter<Parameter<string>>(ControlsInterfaceSelectionParameters.AvailableInterfaces, Strings.LocalizedTextOne);
+        var availableInterfaces = new ContainerParameter<Parameter<string>>(ControlsInterfaceSelectionParameters.AvailableInterfaces, Strings.AvailableInterfacesReadableName);
         availableInterfaces.Parameters.AddRange(properties.AvailableInterfaces.Select(name => new Parameter<string>(name, name) { Value = name }));
         model.AvailableInterfaces = availableInterfaces;
         foreach (var name in properties.OverrideInterfaces)

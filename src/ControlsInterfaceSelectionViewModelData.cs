@@ -186,15 +186,15 @@ namespace FeatureControlsInterfaceSelection
 
         public sealed override void InitializeParameterDictionary()
         {
-            ContainerParameter<Parameter<string>> containerParameterAvailableInterfaces = new ContainerParameter<Parameter<string>>(ControlsInterfaceSelectionParameters.AvailableInterfaces, Strings.LocalizedTextOne);
+            ContainerParameter<Parameter<string>> containerParameterAvailableInterfaces = new ContainerParameter<Parameter<string>>(ControlsInterfaceSelectionParameters.AvailableInterfaces, Strings.AvailableInterfacesReadableName);
 
 
             Parameters = new Dictionary<string, Parameter>()
             {
                 { ControlsInterfaceSelectionParameters.AvailableInterfaces, containerParameterAvailableInterfaces },
-                { ControlsInterfaceSelectionParameters.SelectedInterface, new Parameter<int>(ControlsInterfaceSelectionParameters.SelectedInterface, Strings.LocalizedTextFour) },
-                { ControlsInterfaceSelectionParameters.OverrideInterfaces, new ContainerParameter<Parameter<string>>(ControlsInterfaceSelectionParameters.OverrideInterfaces, Strings.LocalizedTextThree) },
-                { ControlsInterfaceSelectionParameters.OverrideInterfacesEnabled, new ContainerParameter<Parameter<bool>>(ControlsInterfaceSelectionParameters.OverrideInterfacesEnabled, Strings.LocalizedTextTwo)},
+                { ControlsInterfaceSelectionParameters.SelectedInterface, new Parameter<int>(ControlsInterfaceSelectionParameters.SelectedInterface, Strings.SelectedInterfaceReadableName) },
+                { ControlsInterfaceSelectionParameters.OverrideInterfaces, new ContainerParameter<Parameter<string>>(ControlsInterfaceSelectionParameters.OverrideInterfaces, Strings.OverrideInterfacesReadableName) },
+                { ControlsInterfaceSelectionParameters.OverrideInterfacesEnabled, new ContainerParameter<Parameter<bool>>(ControlsInterfaceSelectionParameters.OverrideInterfacesEnabled, Strings.OverrideInterfacesEnabledReadableName)},
 
             };
         }

@@ -89,12 +89,12 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
     {
         if (availableInterfaces.Count == 0)
         {
-            throw new ArgumentException(Strings.LocalizedTextSix);
+            throw new ArgumentException(Strings.NoAvailableInterfaces);
         }
 
         if (!availableInterfaces.Contains(selectedInterface))
         {
-            throw new ArgumentException(Strings.LocalizedTextFive);
+            throw new ArgumentException(Strings.SelectedInterfaceNotAvailable);
         }
 
         FeatureData[SelectedInterface].Clear();

@@ -70,9 +70,9 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 	internal void QueueInterfaceSelection(Interfaces selectedInterface, List<Interfaces> availableInterfaces, NetworkNode node)
 	{
 		if (availableInterfaces.Count == 0)
-			throw new ArgumentException(LocalizedTextSix);
+			throw new ArgumentException(NoAvailableInterfaces);
 		if (!availableInterfaces.Contains(selectedInterface))
-			throw new ArgumentException(LocalizedTextFive);
+			throw new ArgumentException(SelectedInterfaceNotAvailable);
 
 		FeatureData[FeatureSet.ControlsInterfaceSelection.SelectedInterface].Clear();
 		QueueAction((Action)delegate 

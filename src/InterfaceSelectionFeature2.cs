@@ -80,12 +80,12 @@ internal class InterfaceSelectionFeature2 : InterfaceSelectionFeatureBase
 	{
 		if (availableInterfaces.Count == 0)
 		{
-			throw new ArgumentException(LocalizedTextSix);
+			throw new ArgumentException(NoAvailableInterfaces);
 		}
 
 		if (!availableInterfaces.Contains(selectedInterface))
 		{
-			throw new ArgumentException(LocalizedTextFive);
+			throw new ArgumentException(SelectedInterfaceNotAvailable);
 		}
 
 		FeatureData[SelectedInterface].Clear();

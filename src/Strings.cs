@@ -5,12 +5,12 @@ namespace FeatureControlsInterfaceSelection
     /// </summary>
     internal static class Strings
     {
-        public const string LocalizedTextOne = "Available interfaces";
-        public const string LocalizedTextTwo = "Override interfaces enabled";
-        public const string LocalizedTextThree = "Override interfaces";
-        public const string LocalizedTextFour = "Selected interface";
-        public const string LocalizedTextFive = "The selected interface is not among the available interfaces.";
-        public const string LocalizedTextSix = "The list of available interfaces is empty.";
-        public const string LocalizedTextSeven = "The interfaces read from the device do not fit the feature's settings.";
+        public const string AvailableInterfacesReadableName = "Available interfaces";
+        public const string OverrideInterfacesEnabledReadableName = "Override interfaces enabled";
+        public const string OverrideInterfacesReadableName = "Override interfaces";
+        public const string SelectedInterfaceReadableName = "Selected interface";
+        public const string SelectedInterfaceNotAvailable = "The selected interface is not among the available interfaces.";
+        public const string NoAvailableInterfaces = "The list of available interfaces is empty.";
+        public const string ReadInterfacesDoNotFit = "The interfaces read from the device do not fit the feature's settings.";
     }
 }

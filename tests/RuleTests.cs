@@ -73,7 +73,7 @@ namespace FeatureControlsInterfaceSelection.Tests
 
             var read = setup.Read(V3);
             Assert.False(setup.Handler.ActionSucceeded);
-            Assert.Equal(Strings.LocalizedTextSeven, setup.Handler.ActionMessage);
+            Assert.Equal(Strings.ReadInterfacesDoNotFit, setup.Handler.ActionMessage);
             Assert.Equal(-1, read.SelectedInterface.Value);
         }
 
@@ -115,7 +115,7 @@ namespace FeatureControlsInterfaceSelection.Tests
 
             setup.Write(scriptId);
             Assert.False(setup.Handler.ActionSucceeded);
-            Assert.Equal(Strings.LocalizedTextFive, setup.Handler.ActionMessage);
+            Assert.Equal(Strings.SelectedInterfaceNotAvailable, setup.Handler.ActionMessage);
             Assert.Empty(setup.Device.Writes);
         }
 
