@@ -84,7 +84,7 @@ namespace FeatureControlsInterfaceSelection
             var selectedInterfaceTable = new DataTable();
             selectedInterfaceTable.Columns.Add(FeatureSet.ControlsInterfaceSelection.SelectedInterface,
                 typeof (string));
-            selectedInterfaceTable.Rows.Add(new object[] {((ControlsInterfaceSelectionViewModel)Model).SelectedInterfaceText});
+            selectedInterfaceTable.Rows.Add(new object[] {ModelData.SelectedInterfaceText});
             return selectedInterfaceTable;
         }
 
@@ -181,7 +181,7 @@ namespace FeatureControlsInterfaceSelection
             
             var selectedInterfaceIndex = GetSelectedInterfaceIndex(featureModel, selectedInterfaceLongName);
             featureModel.SetSelectedInterface(selectedInterfaceIndex, null);
-            featureModel = SetSelectedInterface(featureModel, data);
+            featureModel = SetOverrideInterfaces(featureModel, data);
 
             //Exit if the model is null. Data cannot be mapped to model.
             if (featureModel == null)
@@ -193,7 +193,7 @@ namespace FeatureControlsInterfaceSelection
             return featureModel;
         }
 
-        private ControlsInterfaceSelectionViewModelData SetSelectedInterface(
+        private ControlsInterfaceSelectionViewModelData SetOverrideInterfaces(
             ControlsInterfaceSelectionViewModelData model, FeatureData data)
         {
             if (model.HasOverrideFunctionality)
@@ -297,8 +297,7 @@ namespace FeatureControlsInterfaceSelection
 
         public override void WriteConfiguration()
         {
-            var modelToUse = ModelData;
-            var selectedInterface = GetSelectedInterface(modelToUse);
+            var selectedInterface = GetSelectedInterface(ModelData);
 
             if (selectedInterface == Interfaces.AutoDetect &&
                 TryGetSingleAvailableInterface(out var singleAvailableInterface, TempModelData))
@@ -351,13 +350,12 @@ namespace FeatureControlsInterfaceSelection
 
         protected override List<ushort> UsedMemoryBanks()
         {
-            var script = (InterfaceSelectionFeatureBase)Script;
-            switch (script)
+            switch (Script)
             {
                 case FeatureInterfaceController scriptV3:
                     return scriptV3.GetInterfaceAddresses(GetAvailableInterfaces(ModelData));
                 default:
-                    return script.UsedMemoryBanks();
+                    return Script.UsedMemoryBanks();
             }
         }
         #endregion
