@@ -7,8 +7,6 @@ using NetworkLayout;
 using static Utility.FeatureSet;
 using static Utility.FeatureSet.ControlsInterfaceSelection;
 
-// suppress csstan warnings
-#pragma warning disable 1718
 internal class FeatureInterfaceController : InterfaceSelectionFeature
 {
 
@@ -32,7 +30,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
     private const UInt16 CODEDMAINS_MB = 0x2400;
     private const byte CODEDMAINS_ENABLED_ADDR = 0x4;
 
-    private List<FeatureControlsInterfaceSelection.Interfaces> _enabledInterfaces;
+    private List<Interfaces> _enabledInterfaces;
     private int _pendingReads;
 
     internal new const string ScriptId = nameof(FeatureInterfaceController);
@@ -41,7 +39,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
     {
     }
 
-    internal List<ushort> GetInterfaceAddresses(ICollection<FeatureControlsInterfaceSelection.Interfaces> availableInterfaces)
+    internal List<ushort> GetInterfaceAddresses(ICollection<Interfaces> availableInterfaces)
     {
         var banks = new List<ushort>();
         if (availableInterfaces.Contains(Interfaces.OneToTenVolt))
@@ -78,14 +76,14 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
     }
 
 
-    internal void QueueInterfaceRead(List<FeatureControlsInterfaceSelection.Interfaces> availableInterfaces, NetworkNode node)
+    internal void QueueInterfaceRead(List<Interfaces> availableInterfaces, NetworkNode node)
     {
-        this._enabledInterfaces = new List<FeatureControlsInterfaceSelection.Interfaces>();
+        this._enabledInterfaces = new List<Interfaces>();
         FeatureData[SelectedInterface].Clear();
         QueueAction(() => ReadInterfaceSettings(availableInterfaces, node), SelectedInterface, ReadWriteStatus.Reading, node);
     }
     
-    internal void QueueInterfaceWrite(FeatureControlsInterfaceSelection.Interfaces selectedInterface, List<FeatureControlsInterfaceSelection.Interfaces> availableInterfaces, List<FeatureControlsInterfaceSelection.Interfaces> overrideInterfaces, NetworkNode node)
+    internal void QueueInterfaceWrite(Interfaces selectedInterface, List<Interfaces> availableInterfaces, List<Interfaces> overrideInterfaces, NetworkNode node)
     {
         if (availableInterfaces.Count == 0)
         {
@@ -101,10 +99,9 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
         QueueAction(() => WriteInterfaceSettings(selectedInterface, availableInterfaces, overrideInterfaces, node), SelectedInterface, ReadWriteStatus.Writing, node);
     }
 
-    protected virtual void ReadInterfaceSettings(List<FeatureControlsInterfaceSelection.Interfaces> availableInterfaces, NetworkNode node)
+    protected virtual void ReadInterfaceSettings(List<Interfaces> availableInterfaces, NetworkNode node)
     {
-        var dt = FeatureData[SelectedInterface];
-        dt.Clear();
+        FeatureData[SelectedInterface].Clear();
         _pendingReads = GetInterfaceAddresses(availableInterfaces).Count;
 
         if (availableInterfaces.Contains(Interfaces.OneToTenVolt))
@@ -144,14 +141,13 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
 
     }
 
-    protected virtual void WriteInterfaceSettings(FeatureControlsInterfaceSelection.Interfaces selectedInterface, ICollection<FeatureControlsInterfaceSelection.Interfaces> availableInterfaces, ICollection<FeatureControlsInterfaceSelection.Interfaces> overrideInterfaces, NetworkNode node)
+    protected virtual void WriteInterfaceSettings(Interfaces selectedInterface, ICollection<Interfaces> availableInterfaces, ICollection<Interfaces> overrideInterfaces, NetworkNode node)
     {
         FeatureData[Values].Clear();
 
         foreach (var iface in availableInterfaces)
         {
-            byte enabled;
-            enabled = (byte)(selectedInterface == iface || overrideInterfaces.Contains(iface) ? 0x1 : 0x0);
+            var enabled = (byte)(selectedInterface == iface || overrideInterfaces.Contains(iface) ? 0x1 : 0x0);
 
             WriteInterfaceEnabled(iface, enabled, node);
         }
@@ -159,7 +155,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
 
     protected override void OnInterfaceMessageReceived(CommunicationMessage message)
     {
-        if (message.DC == (UInt16)(ZTV_MB) &&
+        if (message.DC == ZTV_MB &&
             message.Addr == ZTV_ENABLED_ADDR)
         {
             if (message.Data[0] == 0x01)
@@ -167,7 +163,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
                 _enabledInterfaces.Add(Interfaces.OneToTenVolt);
             }
         }
-        else if (message.DC == (UInt16)(LINESWITCH_MB) &&
+        else if (message.DC == LINESWITCH_MB &&
                  message.Addr == LINESWITCH_ENABLED_ADDR)
         {
             if (message.Data[0] == 0x01)
@@ -175,7 +171,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
                 _enabledInterfaces.Add(Interfaces.LineSwitch);
             }
         }
-        else if (message.DC == (UInt16)(AMPDIM_MB) &&
+        else if (message.DC == AMPDIM_MB &&
                  message.Addr == AMPDIM_ENABLED_ADDR)
         {
             if (message.Data[0] == 0x01)
@@ -183,7 +179,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
                 _enabledInterfaces.Add(Interfaces.AmpDim);
             }
         }
-        else if (message.DC == (UInt16)(LUMISTEP_MB) &&
+        else if (message.DC == LUMISTEP_MB &&
                  message.Addr == LUMISTEP_ENABLED_ADDR)
         {
             if (message.Data[0] == 0x01)
@@ -191,7 +187,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
                 _enabledInterfaces.Add(Interfaces.LumiStep);
             }
         }
-        else if (message.DC == (UInt16)(DYNADIM_MB) &&
+        else if (message.DC == DYNADIM_MB &&
                  message.Addr == DYNADIM_ENABLED_ADDR)
         {
             if (message.Data[0] == 0x01)
@@ -199,7 +195,7 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
                 _enabledInterfaces.Add(Interfaces.Dynadim);
             }
         }
-        else if (message.DC == (UInt16)(CODEDMAINS_MB) &&
+        else if (message.DC == CODEDMAINS_MB &&
                  message.Addr == CODEDMAINS_ENABLED_ADDR)
         {
             if (message.Data[0] == 0x01)
@@ -240,65 +236,27 @@ internal class FeatureInterfaceController : InterfaceSelectionFeature
         LockMemoryBank(memorybank, node);
     }
 
-    private void WriteInterfaceEnabled( FeatureControlsInterfaceSelection.Interfaces iface, byte enabled, NetworkNode node)
+    private void WriteInterfaceEnabled(Interfaces iface, byte enabled, NetworkNode node)
     {
         switch (iface)
         {
             case Interfaces.OneToTenVolt:
-                {
-                    UInt16 memoryBank = ZTV_MB;
-                    byte addr = ZTV_ENABLED_ADDR;
-                    var data = new byte[1];
-                    data[0] = enabled;
-                    WriteProtectedMemoryBank(memoryBank, addr, data, node);
-                }
+                WriteProtectedMemoryBank(ZTV_MB, ZTV_ENABLED_ADDR, new[] { enabled }, node);
                 break;
             case Interfaces.LineSwitch:
-                {
-                    // LineSwitch
-                    UInt16 memoryBank = LINESWITCH_MB;
-                    byte addr = LINESWITCH_ENABLED_ADDR;
-                    var data = new byte[1];
-                    data[0] = enabled;
-                    WriteProtectedMemoryBank(memoryBank, addr, data, node);
-                }
+                WriteProtectedMemoryBank(LINESWITCH_MB, LINESWITCH_ENABLED_ADDR, new[] { enabled }, node);
                 break;
             case Interfaces.AmpDim:
-                {
-                    UInt16 memoryBank = AMPDIM_MB;
-                    byte addr = AMPDIM_ENABLED_ADDR;
-                    var data = new byte[1];
-                    data[0] = enabled;
-                    WriteProtectedMemoryBank(memoryBank, addr, data, node);
-                }
+                WriteProtectedMemoryBank(AMPDIM_MB, AMPDIM_ENABLED_ADDR, new[] { enabled }, node);
                 break;
             case Interfaces.LumiStep:
-                {
-                    // LumiStep
-                    UInt16 memoryBank = LUMISTEP_MB;
-                    byte addr = LUMISTEP_ENABLED_ADDR;
-                    var data = new byte[1];
-                    data[0] = enabled;
-                    WriteProtectedMemoryBank(memoryBank, addr, data, node);
-                }
+                WriteProtectedMemoryBank(LUMISTEP_MB, LUMISTEP_ENABLED_ADDR, new[] { enabled }, node);
                 break;
             case Interfaces.Dynadim:
-                {
-                    UInt16 memoryBank = DYNADIM_MB;
-                    byte addr = DYNADIM_ENABLED_ADDR;
-                    var data = new byte[1];
-                    data[0] = enabled;
-                    WriteProtectedMemoryBank(memoryBank, addr, data, node);
-                }
+                WriteProtectedMemoryBank(DYNADIM_MB, DYNADIM_ENABLED_ADDR, new[] { enabled }, node);
                 break;
             case Interfaces.CodedMains:
-                {
-                    UInt16 memoryBank = CODEDMAINS_MB;
-                    byte addr = CODEDMAINS_ENABLED_ADDR;
-                    var data = new byte[1];
-                    data[0] = enabled;
-                    WriteProtectedMemoryBank(memoryBank, addr, data, node);
-                }
+                WriteProtectedMemoryBank(CODEDMAINS_MB, CODEDMAINS_ENABLED_ADDR, new[] { enabled }, node);
                 break;
             default:
                 return;
