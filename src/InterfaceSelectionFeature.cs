@@ -52,7 +52,7 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 	internal void ReadInterfaceState(NetworkNode node)
 	{
 		FeatureData[FeatureSet.ControlsInterfaceSelection.SelectedInterface].Clear();
-		QueueAction((Action)delegate 
+		QueueAction(delegate 
 		{ 
 			ReadSelectedInterface(node); 
 		}, FeatureSet.ControlsInterfaceSelection.SelectedInterface,
@@ -75,7 +75,7 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 			throw new ArgumentException(SelectedInterfaceNotAvailable);
 
 		FeatureData[FeatureSet.ControlsInterfaceSelection.SelectedInterface].Clear();
-		QueueAction((Action)delegate 
+		QueueAction(delegate 
 		{ 
 			WriteSelectedInterface(selectedInterface, availableInterfaces, node); 
 		}, FeatureSet.ControlsInterfaceSelection.SelectedInterface,
@@ -122,8 +122,7 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 		for (int b = 0; b < InterfaceTable.Length; b++)
 			if (receivedBits[b])
 				_selectedInterfaces.Add(InterfaceTable[b]);
-		Interfaces inter = IdentifySelectedInterface(_selectedInterfaces);
-		AddSelectedInterfaceRow(inter);
+		AddSelectedInterfaceRow(IdentifySelectedInterface(_selectedInterfaces));
 	}
 
 	/// <summary>
@@ -166,8 +165,7 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 	/// <param name="node"></param>
 	protected virtual void WriteFeatureCommandEntry(byte featureId, bool enabled, NetworkNode node)
 	{
-		byte[] bytes = new byte[2] { 0, featureId };
-		byte[] data = (enabled ? new byte[] { 0x01, featureId } : bytes);
+		byte[] data = enabled ? new byte[] { 0x01, featureId } : new byte[] { 0, featureId };
 		WriteCommandEntry(CONTROLS_CMD_ENTRY_MB, SET_CONTROL_FEATURE_CMD, data, node, true);
 	}
 
@@ -179,8 +177,7 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 	/// <param name="node"></param>
 	protected virtual void WriteInterfaceCommandEntry(byte interfaceId, bool enabled, NetworkNode node)
 	{
-		byte[] bytes = new byte[2] { 0, interfaceId };
-		byte[] data = (enabled ? new byte[] { 0x01, interfaceId } : bytes);
+		byte[] data = enabled ? new byte[] { 0x01, interfaceId } : new byte[] { 0, interfaceId };
 		WriteCommandEntry(CONTROLS_CMD_ENTRY_MB, SET_INTERFACE_CMD, data, node, true);
 	}
 	#endregion
@@ -204,13 +201,13 @@ internal class InterfaceSelectionFeature : InterfaceSelectionFeatureBase
 		}
 		
 		// loop through the currently supported inferfaces
-		for (byte intfcs = 0; intfcs < InterfaceTable.Length; intfcs++)
+		for (byte index = 0; index < InterfaceTable.Length; index++)
 		{
-			if (!availableInterfaces.Contains(InterfaceTable[intfcs]))
+			if (!availableInterfaces.Contains(InterfaceTable[index]))
 				continue;
 
 			// store the interface ID in a local variable so that the lambda closure stores the correct interface id
-			byte interfaceId = intfcs;
+			byte interfaceId = index;
 			bool enabled = (selectedInterface == InterfaceTable[interfaceId]) || (selectedInterface == Interfaces.AutoDetect);
 			actions.Add(() => { WriteInterfaceCommandEntry(interfaceId, enabled, node); });
 		}
