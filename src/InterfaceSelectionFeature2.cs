@@ -133,7 +133,7 @@ internal class InterfaceSelectionFeature2 : InterfaceSelectionFeatureBase
 				{
 					_selectedInterfaces.Add(_interfaces[index]);
 				}
-				index = index + 1;
+				index++;
 			}
 
 			Interfaces selectedInterface = ExtractInterface(_selectedInterfaces);
@@ -155,7 +155,7 @@ internal class InterfaceSelectionFeature2 : InterfaceSelectionFeatureBase
 			actions.Add(() => WriteControlsInterfaceFeature(DYNADIMMER_FEATURE_ID, dynadimmerEnabled, node));
 		}
 
-		for (byte index = 0; index < _interfaces.Length; index = (byte)(index + 1))
+		for (byte index = 0; index < _interfaces.Length; index++)
 		{
 			byte interfaceId = index;
 
