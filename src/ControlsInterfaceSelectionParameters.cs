@@ -1,5 +1,3 @@
-// suppress csstan warnings
-// ReSharper disable once CheckNamespace
 namespace FeatureControlsInterfaceSelection
 {
     /// <summary>

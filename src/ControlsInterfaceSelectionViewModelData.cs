@@ -23,9 +23,9 @@ namespace FeatureControlsInterfaceSelection
                 if (AvailableInterfaces.Parameters.Count <= SelectedInterface.Value) return String.Empty;
                 if (SelectedInterface.Value < 0) return String.Empty;
                 string Result = AvailableInterfaces.Parameters[SelectedInterface.Value].Name;
-                string LN = Utility.FeatureSet.GetLongNameByFeatureId(Result);
-                if (LN != null)
-                    Result = LN;
+                string longName = Utility.FeatureSet.GetLongNameByFeatureId(Result);
+                if (longName != null)
+                    Result = longName;
                 return Result;
             }
         }
