@@ -24,14 +24,14 @@ namespace Example
                 new List<string> { StringLookup.fh(29424), StringLookup.fh(29235), FeatureSet.LineSwitch.FeatureId, FeatureSet.AmpDim.FeatureId, FeatureSet.CodedMains.FeatureId, FeatureSet.Dynadim.FeatureId },
                 new List<string> { FeatureSet.LineSwitch.FeatureId, FeatureSet.AmpDim.FeatureId });
 
-            // 1. create the feature for the device
+            // create the feature for the device
             var model = (ControlsInterfaceSelectionViewModel)plugin.GetViewModel(1);
             plugin.InitializeViewModel(properties, model);
             Console.WriteLine($"available: {string.Join(", ", model.AvailableInterfaces.Parameters.Select(p => p.Name))}; overrides: {string.Join(", ", model.OverrideInterfaces.Parameters.Select(p => p.Name))}");
             var handler = plugin.GetDataHandler(model);
             handler.ErrorMessage += (sender, message) => Console.WriteLine($"error shown: {message}");
 
-            // 2. choose Dynadimmer with the LineSwitch override
+            // choose Dynadimmer with the LineSwitch override
             var choice = (ControlsInterfaceSelectionViewModelData)model.Clone();
             choice.SelectedInterface.Value = choice.AvailableInterfaces.Parameters.FindIndex(p => p.Name == FeatureSet.Dynadim.FeatureId);
             choice.OverrideInterfacesEnabled.Parameters[0].Value = true;
@@ -39,7 +39,7 @@ namespace Example
             model.Copy(choice);
             Console.WriteLine($"selected: {model.SelectedInterfaceText}; overrides: {Overrides(model)}; valid: {model.IsValid}");
 
-            // 3. save and 4. load
+            // save and load
             var fileHandler = (IFileDataHandler)handler;
             var data = fileHandler.GetFeatureData(true);
             foreach (var item in data.ItemData.Values)
@@ -49,7 +49,7 @@ namespace Example
             var loaded = (ControlsInterfaceSelectionViewModelData)fileHandler.SetFeatureData(data, true, true);
             Console.WriteLine($"loaded: {loaded.SelectedInterfaceText}; overrides: {Overrides(loaded)}");
 
-            // 5. write through each script
+            // write through each script
             var device = new MemoryBankDevice();
             var node = new NetworkNode(1);
             foreach (var scriptId in ScriptIds)
@@ -59,7 +59,7 @@ namespace Example
                 device.Writes.Clear();
             }
 
-            // 6. read through each script: V1 and V2 from preset capability bytes, V3 after its own write
+            // read through each script: V1 and V2 from preset capability bytes, V3 after its own write
             device.Bytes[(node, 0x6401, 0x07)] = 0x02;
             Read(plugin, handler, device, node, ScriptIds[0], model);
             device.Bytes[(node, 0x6401, 0x07)] = 0x00;
@@ -67,7 +67,7 @@ namespace Example
             Read(plugin, handler, device, node, ScriptIds[1], model);
             Read(plugin, handler, device, node, ScriptIds[2], model);
 
-            // 8. used memory banks
+            // used memory banks
             foreach (var scriptId in ScriptIds)
             {
                 Console.WriteLine($"{scriptId} uses memory banks: {string.Join(", ", handler.GetUsedMemoryBanks(plugin.GetScript(scriptId, device)).Select(b => b.ToString("X4")))}");
@@ -84,7 +84,7 @@ namespace Example
         private static void Read(FeatureControlsInterfaceSelection.FeatureControlsInterfaceSelection plugin, FeatureDataHandlerBase handler, MemoryBankDevice device, NetworkNode node, string scriptId, ControlsInterfaceSelectionViewModel model)
         {
             var read = (ControlsInterfaceSelectionViewModelData)handler.Read(plugin.GetScript(scriptId, device), node);
-            // 7. compare with the model read
+            // compare with the model read
             Console.WriteLine($"{scriptId} read: {read.SelectedInterfaceText}; overrides: {Overrides(read)}; equals the model: {model.EqualsViewModelFromDevice(read, true, true)}");
         }
 
